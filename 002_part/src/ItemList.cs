@@ -1,0 +1,28 @@
+using UnityEngine;
+
+/// <summary>
+/// Unspecified is the default value (0) for unset fields.
+/// </summary>
+public enum ItemKind
+{
+    Unspecified,
+    Cheese,
+    GratedCheese,
+    Potato,
+    PeeledPotato,
+    Can,
+    OpenCan,
+    Pizza,
+    CutPizza,
+    Flashlight,
+}
+
+/// <summary>
+/// Pairs an item kind with the prefab that represents it.
+/// </summary>
+[System.Serializable]
+public struct ItemMapping
+{
+    public ItemKind kind;
+    public GameObject prefab;
+}

@@ -1,0 +1,88 @@
+using Unity.Netcode;
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+
+public class PlayerManager : NetworkBehaviour
+{
+	public Player? Self;
+
+	public static PlayerManager Instance { get; private set; }
+
+	private List<Player> players = new();
+
+	void Awake()
+	{
+		if (Instance != null && Instance != this)
+		{
+			Destroy(this);
+		}
+		else
+		{
+			Instance = this;
+		}
+	}
+
+	void Start()
+	{
+		NetworkManager.OnConnectionEvent += OnConnection;
+		NetworkManager.OnClientStarted += OnClientStarted;
+		NetworkManager.OnServerStarted += OnServerStarted;
+
+
+		UpdatePlayers();
+	}
+
+	void OnConnection(NetworkManager networkManager, ConnectionEventData connectionEventData)
+	{
+		Debug.Log("PlayerManager::OnConnection");
+		UpdatePlayers();
+	}
+
+	void OnClientStarted()
+	{
+		Debug.Log("PlayerManager::OnClientStarted");
+		UpdatePlayers();
+	}
+
+	void OnServerStarted()
+	{
+		Debug.Log("PlayerManager::OnServerStarted");
+		UpdatePlayers();
+	}
+
+
+	void UpdatePlayers()
+	{
+		var persistence = NetworkManager.Singleton.LocalClient;
+		if (persistence != null && persistence.PlayerObject != null)
+		{
+			Self = NetworkManager.Singleton.LocalClient.PlayerObject.gameObject.GetComponent<Player>();
+		}
+
+		players.Clear();
+		foreach (var cl in NetworkManager.ConnectedClients.Values)
+		{
+			players.Add(cl.PlayerObject.gameObject.GetComponent<Player>());
+		}
+
+		Debug.Log("PlayerManager: Updating active players. player-count: " + players.Count.ToString());
+	}
+
+	public List<Player> GetPlayers()
+    {
+		return players;
+    }
+
+	public int GetPlayerIndex(ulong clientId)
+	{
+        var ids = NetworkManager.Singleton.ConnectedClients.Values.Select((c) => c.ClientId).ToList();
+		ids.Sort();
+		return ids.IndexOf(clientId);
+	}
+
+    void Update()
+    {
+        
+    }
+}
