@@ -43,7 +43,7 @@ public class Item : NetworkBehaviour
     }
 
     [Rpc(SendTo.Server)]
-    public void SetIsCarriedRpc(bool carry, ulong clientId, Vector3 dropOffset, Vector3 throwForce) //Dropoffset, throwforce
+    public void SetIsCarriedRpc(bool carry, ulong clientId, Vector3 dropOffset, Vector3 throwForce = default) //Dropoffset, throwforce
     {
         rb.isKinematic = carry;
 

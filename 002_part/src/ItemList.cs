@@ -1,11 +1,11 @@
 using UnityEngine;
 
 /// <summary>
-/// Unspecified is the default value (0) for unset fields.
+/// None is the default value (0) for unset fields.
 /// </summary>
 public enum ItemKind
 {
-    Unspecified,
+    None,
     Cheese,
     GratedCheese,
     Potato,

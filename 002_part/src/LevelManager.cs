@@ -147,7 +147,7 @@ public class LevelManager : NetworkBehaviour
 
     public ItemKind GetCurrentLevelTargetItem()
     {
-        if(CurrentLevel.Value >= ItemConfig.Count)
+        if(CurrentLevel.Value > ItemConfig.Count)
         {
             return ItemKind.PeeledPotato;
         }

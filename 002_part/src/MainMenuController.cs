@@ -30,8 +30,8 @@ public class MainMenuController : MonoBehaviour
         }
         
         _ui = GetComponent<UIDocument>();
-        _ui.rootVisualElement.Q<Button>("BtnStartClient").clicked += OnStartClientClicked;
-        _ui.rootVisualElement.Q<Button>("BtnStartHost").clicked += OnStartHostClicked;
+        _ui.rootVisualElement.Q<UnityEngine.UIElements.Button>("BtnStartClient").clicked += OnStartClientClicked;
+        _ui.rootVisualElement.Q<UnityEngine.UIElements.Button>("BtnStartHost").clicked += OnStartHostClicked;
     }
 
     // Update is called once per frame
@@ -57,7 +57,7 @@ public class MainMenuController : MonoBehaviour
         if (moveToGame) return;
         
         moveToGame = true;
-        _ui.rootVisualElement.Q<Button>("btnWait").visible = true;
+        _ui.rootVisualElement.Q<UnityEngine.UIElements.Button>("btnWait").visible = true;
         
         // Delay slightly to let UI update before scene load
         StartCoroutine(LoadMainSceneDelayed());

@@ -131,6 +131,21 @@ public partial class TerminalCommands : NetworkBehaviour
         Instance.SpawnItemRpc(itemKind, playerPos + Vector3.up);
     }
 
+    [Rpc(SendTo.Server)]
+    void SpawnItemRpc(ItemKind itemKind, Vector3 pos)
+    {
+        var mapping = Items.FirstOrDefault((m) => m.kind == itemKind);
+        if (mapping.prefab == null)
+        {
+            Terminal.Log("No item prefab for '" + itemKind + "'");
+            return;
+        }
+
+        var item = Instantiate(mapping.prefab);
+        item.GetComponent<NetworkObject>().Spawn();
+        item.transform.position = pos;
+    }
+
     [CommandTerminal.RegisterCommand(Help = "Heal yourself", MinArgCount = 0, MaxArgCount = 0)]
     static void CommandHeal(CommandArg[] args)
     {
