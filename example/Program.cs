@@ -20,7 +20,7 @@ public static class Program
             {
                 Run(line);
             }
-            catch (Exception e) when (e is FormatException || e is ArgumentException || e is IndexOutOfRangeException || e is InvalidOperationException)
+            catch (Exception e)
             {
                 Console.WriteLine("Can't do '" + line + "': " + e.Message);
             }
