@@ -338,6 +338,7 @@ public class Player : NetworkBehaviour
     public void Heal()
     {
         Health = 100f;
+        OnHealthChanged.Invoke(Health);
     }
 
     public void Kill()
