@@ -95,7 +95,8 @@ public static class Program
         {
             foreach (var o in Engine.objects.Where(o => o.name == name))
             {
-                Console.WriteLine($"{o.name} {o.transform.position} {(o.activeInHierarchy ? "active" : "inactive")}");
+                var scale = o.transform.localScale != Vector3.one ? " scale " + o.transform.localScale : "";
+                Console.WriteLine($"{o.name} {o.transform.position} {(o.activeInHierarchy ? "active" : "inactive")}{scale}");
             }
             return;
         }
@@ -116,6 +117,10 @@ public static class Program
         foreach (var sound in Engine.All<AudioSource>().Where(a => a.isPlaying))
         {
             Console.WriteLine($"sound {sound.name}");
+        }
+        foreach (var particles in Engine.All<ParticleSystem>().Where(p => p.isPlaying))
+        {
+            Console.WriteLine($"particles {particles.name}");
         }
         foreach (var label in GUILayout.Labels)
         {
