@@ -95,7 +95,7 @@ public static class Program
         {
             foreach (var o in Engine.objects.Where(o => o.name == name))
             {
-                Console.WriteLine($"{o.name} {o.transform.position} {(o.activeInHierarchy ? "active" : "inactive")}");
+                Console.WriteLine($"{o.name} {o.transform.position} {(o.activeInHierarchy ? "active" : "inactive")} angles {o.transform.eulerAngles}");
             }
             return;
         }
