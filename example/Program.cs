@@ -96,7 +96,7 @@ public static class Program
             foreach (var o in Engine.objects.Where(o => o.name == name))
             {
                 var scale = o.transform.localScale != Vector3.one ? " scale " + o.transform.localScale : "";
-                Console.WriteLine($"{o.name} {o.transform.position} {(o.activeInHierarchy ? "active" : "inactive")}{scale}");
+                Console.WriteLine($"{o.name} {o.transform.position} {(o.activeInHierarchy ? "active" : "inactive")} angles {o.transform.eulerAngles}{scale}");
             }
             return;
         }

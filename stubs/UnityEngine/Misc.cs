@@ -9,7 +9,8 @@ namespace UnityEngine
     public static class Time
     {
         public const float deltaTime = 0.02f;
-        public static float time;
+        internal static int frameCount;
+        public static float time => frameCount * deltaTime;
     }
 
     public static class Debug
