@@ -5,12 +5,12 @@ using UnityEngine;
 public class CameraController : MonoBehaviour
 {
     public float DefaultDistance = 6f;
-    public float MinDistance = 1f;
-    public float MaxDistance = 10f;
-    public float DistanceMovementSpeed = 5f;
-    public float RotationSpeed = 1f;
-    public float MaxVerticalAngle = 89f;
-    public float ObstructionOffset = 0.2f;
+    private const float MinDistance = 1f;
+    private const float MaxDistance = 10f;
+    private const float DistanceMovementSpeed = 5f;
+    private const float RotationSpeed = 1f;
+    private const float MaxVerticalAngle = 89f;
+    private const float ObstructionOffset = 0.2f;
 
     public List<Collider> IgnoredColliders = new List<Collider>();
 

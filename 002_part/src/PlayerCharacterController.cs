@@ -8,9 +8,9 @@ public class PlayerCharacterController : MonoBehaviour, ICharacterController
 
     public float MaxStableMoveSpeed = 10f;
     public float MaxAirMoveSpeed = 10f;
-    public float AirAccelerationSpeed = 15f;
-    public float JumpUpSpeed = 10f;
-    public Vector3 Gravity = new Vector3(0, -30f, 0);
+    private const float AirAccelerationSpeed = 15f;
+    private const float JumpUpSpeed = 10f;
+    private readonly Vector3 Gravity = new Vector3(0, -30f, 0);
 
     // Knock-back, added once to the velocity on the next motor update
     public Vector3 DamageVelocity;

@@ -14,9 +14,7 @@ namespace UnityEngine
         public static Vector3 up => new Vector3(0, 1, 0);
         public static Vector3 down => new Vector3(0, -1, 0);
         public static Vector3 forward => new Vector3(0, 0, 1);
-        public static Vector3 back => new Vector3(0, 0, -1);
         public static Vector3 right => new Vector3(1, 0, 0);
-        public static Vector3 left => new Vector3(-1, 0, 0);
 
         public float sqrMagnitude => x * x + y * y + z * z;
         public float magnitude => MathF.Sqrt(sqrMagnitude);
@@ -161,7 +159,6 @@ namespace UnityEngine
         public const float Rad2Deg = 180f / MathF.PI;
 
         public static float Max(float a, float b) => MathF.Max(a, b);
-        public static int Max(int a, int b) => Math.Max(a, b);
         public static float Min(float a, float b) => MathF.Min(a, b);
         public static float Abs(float f) => MathF.Abs(f);
         public static float Exp(float f) => MathF.Exp(f);
