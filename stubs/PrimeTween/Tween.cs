@@ -80,27 +80,17 @@ namespace PrimeTween
             new Tween { anim = Anim.Run(new Anim { target = target, duration = duration, begin = begin }) };
 
         public static Tween LocalPositionX(Transform target, float endValue, float duration, Ease ease = Ease.Default) =>
-            Make(target, duration, () =>
-            {
-                float start = target.localPosition.x;
-                return t =>
-                {
-                    var p = target.localPosition;
-                    p.x = Mathf.Lerp(start, endValue, t);
-                    target.localPosition = p;
-                };
-            });
+            LocalPosition(target, Vector3.right, endValue, duration);
 
         public static Tween LocalPositionY(Transform target, float endValue, float duration, Ease ease = Ease.Default) =>
+            LocalPosition(target, Vector3.up, endValue, duration);
+
+        // Moves along one local axis, leaving the others as they are.
+        static Tween LocalPosition(Transform target, Vector3 axis, float endValue, float duration) =>
             Make(target, duration, () =>
             {
-                float start = target.localPosition.y;
-                return t =>
-                {
-                    var p = target.localPosition;
-                    p.y = Mathf.Lerp(start, endValue, t);
-                    target.localPosition = p;
-                };
+                float start = Vector3.Dot(target.localPosition, axis);
+                return t => target.localPosition += axis * (Mathf.Lerp(start, endValue, t) - Vector3.Dot(target.localPosition, axis));
             });
 
         public static Tween LocalRotation(Transform target, Quaternion endValue, float duration, Ease ease = Ease.Default) =>
