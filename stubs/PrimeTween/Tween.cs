@@ -72,10 +72,6 @@ namespace PrimeTween
     {
         internal Anim anim;
 
-        public bool isAlive => anim != null && anim.alive;
-
-        public void Stop() => anim?.alive = false;
-
         static Tween Make(Transform target, float duration, Func<Action<float>> begin) =>
             new Tween { anim = Anim.Run(new Anim { target = target, duration = duration, begin = begin }) };
 

@@ -33,8 +33,6 @@ namespace UnityEngine
         public Vector3 lossyScale => parent == null ? localScale : Vector3.Scale(parent.lossyScale, localScale);
         public Vector3 forward => rotation * Vector3.forward;
         public Vector3 right => rotation * Vector3.right;
-        public Vector3 up => rotation * Vector3.up;
-        public Transform root => parent == null ? this : parent.root;
         public int childCount => children.Count;
 
         public Transform GetChild(int index) => children[index];
@@ -58,8 +56,6 @@ namespace UnityEngine
         }
 
         public Vector3 TransformPoint(Vector3 p) => position + rotation * Vector3.Scale(lossyScale, p);
-
-        public Vector3 TransformDirection(Vector3 d) => rotation * d;
 
         public Vector3 InverseTransformPoint(Vector3 p)
         {
