@@ -15,9 +15,9 @@ namespace Unity.Netcode.Transports.UTP
     {
         public ConnectionAddressData ConnectionData = new ConnectionAddressData { Address = "127.0.0.1", Port = 7777 };
         public bool UseEncryption;
-        internal string serverCommonName;
-
-        public void SetClientSecrets(string serverCommonName) => this.serverCommonName = serverCommonName;
+        public void SetClientSecrets(string serverCommonName)
+        {
+        }
 
         public struct ConnectionAddressData
         {
