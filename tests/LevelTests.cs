@@ -60,6 +60,13 @@ public class LevelTests : GameTest
         // Into the bell's box, where an item spawned above the player falls in.
         Play("look -90 30\ndown D\nwait 0.26\nup D\nterm itemSpawn Potato\nwait 0.3");
         Assert.True(ItemOf(ItemKind.Potato).transform.position.y > 2); // bounced up onto the player
+        // The requested item comes with its collider on a child object.
+        var cheese = Find<TerminalCommands>("TerminalCommands").Items.First(m => m.kind == ItemKind.GratedCheese).prefab;
+        var mesh = new GameObject("Mesh") { layer = cheese.layer };
+        mesh.transform.SetParent(cheese.transform, false);
+        mesh.AddComponent<BoxCollider>().size = cheese.GetComponent<BoxCollider>().size;
+        cheese.GetComponent<BoxCollider>().enabled = false;
+        Engine.MakePrefab(mesh);
         Play("term itemSpawn GratedCheese\nwait 0.3");
         Assert.Null(ItemOf(ItemKind.GratedCheese));
         Assert.Equal((Bell.BellState.RingingUp, 3), (Bell.State, triggers.Count));
@@ -84,9 +91,9 @@ public class LevelTests : GameTest
         Play("look 90 -30\npress E\nwait 23\nlook -90 30\ndown D\nwait 0.26\nup D\nterm itemSpawn CutPizza\nwait 21.1");
         Assert.Equal((4, 42f), (Levels.CurrentLevel.Value, Levels.Elevator.transform.position.y));
         Assert.True(Levels.Gate.position.y < 5);
-        Play("wait 6");
-        // 25 over 30 s or faster: the arrival starts a new tween each physics frame (state stays MapExitTransition).
-        Assert.True(Levels.Gate.position.y < 0);
+        Play("wait 30");
+        // Once 25 down over 30 s: the arrival ends the exit transition.
+        Assert.Equal((-20f, LevelState.GameStart), (Levels.Gate.position.y, Levels.State.Value));
     }
 
     [Fact]

@@ -52,7 +52,7 @@ public class TerminalTests : GameTest
         Assert.Contains("teleport takes 0 to 1 arguments, not 2", Output);
         Assert.Contains("tc takes 0 to 0 arguments, not 1", Output);
         Assert.Contains("itemSpawn takes 1 to 1 arguments, not 0", Output);
-        Assert.Contains("No item prefab for 'None'", Output);
+        Assert.Contains("Unknown item 'nope'. See: itemSpawn list", Output);
         Assert.Contains("Command nope could not be found", Output);
         Assert.Contains("None, Cheese, GratedCheese, Potato, PeeledPotato, Can, OpenCan, Pizza, CutPizza, Flashlight", Output);
     }

@@ -90,11 +90,12 @@ public class Bell : NetworkBehaviour
         
         if (other.gameObject.layer == itemLayer)
         {
-            var item = other.gameObject.GetComponent<Item>();
+            // Items with colliders on child objects are found through their parent.
+            var item = other.gameObject.GetComponentInParent<Item>();
             if (item.ItemKind != RequestedItem)
             {
                 Debug.Log("Reject item: " + item.ItemKind);
-                var rb = other.gameObject.GetComponent<Rigidbody>();
+                var rb = item.GetComponent<Rigidbody>();
                 // An impulse does nothing on a kinematic body, so only free bodies are bounced.
                 if (!rb.isKinematic)
                 {
@@ -105,7 +106,7 @@ public class Bell : NetworkBehaviour
             else
             {
                 Debug.Log("Accept item: " + item.ItemKind);
-                Destroy(other.gameObject);
+                Destroy(item.gameObject);
                 BellResetRpc();
             }
             UpdateTextRpc(RequestedItem.ToString());

@@ -257,10 +257,10 @@ public class EnemyAI : NetworkBehaviour
                 if (nextWanderPosInSec == 0 || Vector3.Distance(targetPos, sm.ai.transform.position) < 5)
                 {
                     nextWanderPosInSec = Random.Range(10f, 30f);
-                    if (investigate)
+                    if (investigate && sm.ai.players.Count > 0)
                     {
                         // While investigating, it roams to waypoints within 50 of a random player.
-                        // GetRandomPlayer returns null when there are no players.
+                        // With no players it roams to any waypoint.
                         targetPos = ai.Waypoints.GetRandomWaypointClose(sm.ai.GetRandomPlayer().transform.position, 50);
                     }
                     else

@@ -2,7 +2,7 @@ using Unity.Netcode;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 
-public class GameReset : MonoBehaviour
+public class GameReset : NetworkBehaviour
 {
     // Start is called before the first frame update
     void Start()
@@ -26,8 +26,8 @@ public class GameReset : MonoBehaviour
         NetworkManager.Singleton.Shutdown();
         
         // Reloading the active scene in Single mode discards all current objects and starts the
-        // session fresh.
-        NetworkManager.Singleton.SceneManager.LoadScene(SceneManager.GetActiveScene().name, LoadSceneMode.Single);
+        // session fresh. The network is shut down, so the scene loads locally.
+        SceneManager.LoadScene(SceneManager.GetActiveScene().name, LoadSceneMode.Single);
     }
 
     [Rpc(SendTo.ClientsAndHost)]

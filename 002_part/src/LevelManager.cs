@@ -141,6 +141,8 @@ public class LevelManager : NetworkBehaviour
         }
         else
         {
+            // The last level is done: the exit transition ends here, so the gate sinks once.
+            State.Value = LevelState.GameStart;
             Tween.LocalPositionY(Gate, Gate.localPosition.y - 25, 30);
         }
     }

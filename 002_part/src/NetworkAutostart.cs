@@ -86,7 +86,7 @@ public class NetworkAutostart : MonoBehaviour
         if (networkManager.IsServer)
             return;
         
-        if (networkManager.IsConnectedClient)
+        if (networkManager.IsClient)
             return;
         
         if (Option != AutoStartOption.None)

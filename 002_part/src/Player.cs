@@ -372,8 +372,11 @@ public class Player : NetworkBehaviour
         OnStaminaChanged.Invoke(Stamina);
         
         var spawn = GameObject.Find("PlayerSpawn");
-        Character.Motor.ForceUnground();
-        Character.Motor.SetPosition(spawn.transform.position);
+        if (spawn != null)
+        {
+            Character.Motor.ForceUnground();
+            Character.Motor.SetPosition(spawn.transform.position);
+        }
 
     }
 }

@@ -61,9 +61,13 @@ public class PlayerManager : NetworkBehaviour
 		}
 
 		players.Clear();
-		foreach (var cl in NetworkManager.ConnectedClients.Values)
+		// Only the server knows the connected clients; the list serves the enemies, which run there.
+		if (NetworkManager.IsServer)
 		{
-			players.Add(cl.PlayerObject.gameObject.GetComponent<Player>());
+			foreach (var cl in NetworkManager.ConnectedClients.Values)
+			{
+				players.Add(cl.PlayerObject.gameObject.GetComponent<Player>());
+			}
 		}
 
 		Debug.Log("PlayerManager: Updating active players. player-count: " + players.Count.ToString());
@@ -76,10 +80,24 @@ public class PlayerManager : NetworkBehaviour
 
 	public int GetPlayerIndex(ulong clientId)
 	{
-        var ids = NetworkManager.Singleton.ConnectedClients.Values.Select((c) => c.ClientId).ToList();
+        // Only the server knows the connected clients; a client sorts the players spawned on it.
+        var ids = NetworkManager.Singleton.IsServer ? NetworkManager.Singleton.ConnectedClients.Values.Select((c) => c.ClientId).ToList()
+            : FindObjectsByType<Player>(FindObjectsSortMode.None).Select((p) => p.OwnerClientId).ToList();
 		ids.Sort();
 		return ids.IndexOf(clientId);
 	}
+
+    // The network manager outlives a scene reload: a destroyed manager takes its handlers along.
+    public override void OnDestroy()
+    {
+        if (NetworkManager != null)
+        {
+            NetworkManager.OnConnectionEvent -= OnConnection;
+            NetworkManager.OnClientStarted -= OnClientStarted;
+            NetworkManager.OnServerStarted -= OnServerStarted;
+        }
+        base.OnDestroy();
+    }
 
     void Update()
     {

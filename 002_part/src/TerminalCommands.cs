@@ -60,8 +60,8 @@ public partial class TerminalCommands : NetworkBehaviour
         // so server won't respawn player - allowing us to handle that.
         NetworkManager.Singleton.Shutdown(false);
 
-        // Loading same scene after
-        NetworkManager.Singleton.SceneManager.LoadScene(SceneManager.GetActiveScene().name, LoadSceneMode.Single);
+        // Loading same scene after, locally: the network's scene manager is gone with the shutdown
+        SceneManager.LoadScene(SceneManager.GetActiveScene().name, LoadSceneMode.Single);
     }
 
     [Rpc(SendTo.NotServer)]
@@ -79,16 +79,16 @@ public partial class TerminalCommands : NetworkBehaviour
             string arg = args[0].String;
             if (arg == "player")
             {
-                // Just pick first connected client
+                // Just pick first other player spawned here (only the server knows the connected clients)
                 var localId = NetworkManager.Singleton.LocalClient.ClientId;
-                var otherClientKv = NetworkManager.Singleton.ConnectedClients.FirstOrDefault(
-                    (c) => c.Value.ClientId != localId);
-                if (otherClientKv.Value == null)
+                var otherPlayer = FindObjectsByType<Player>(FindObjectsSortMode.None).FirstOrDefault(
+                    (p) => p.OwnerClientId != localId);
+                if (otherPlayer == null)
                 {
                     Terminal.Log("Could not find any other player to teleport to");
                     return;
                 }
-                pos = otherClientKv.Value.PlayerObject.transform.position;
+                pos = otherPlayer.transform.position;
             }
             else
             {
@@ -124,7 +124,11 @@ public partial class TerminalCommands : NetworkBehaviour
         }
 
         ItemKind itemKind = default;
-        System.Enum.TryParse(item, true, out itemKind);
+        if (!System.Enum.TryParse(item, true, out itemKind))
+        {
+            Terminal.Log("Unknown item '" + item + "'. See: itemSpawn list");
+            return;
+        }
 
         var playerPos = NetworkManager.Singleton.LocalClient.PlayerObject.transform.position;
 

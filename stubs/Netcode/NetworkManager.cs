@@ -12,7 +12,7 @@ namespace Unity.Netcode
     {
         public static NetworkManager Singleton { get; private set; }
         public NetworkConfig NetworkConfig = new NetworkConfig();
-        public NetworkSceneManager SceneManager { get; } = new NetworkSceneManager();
+        public NetworkSceneManager SceneManager { get; private set; }
         public bool IsServer { get; private set; }
         public bool IsClient { get; private set; }
         public bool IsHost => IsServer && IsClient;
@@ -20,10 +20,11 @@ namespace Unity.Netcode
         public bool IsConnectedClient => LocalClient != null;
         public ulong LocalClientId => 0;
         public NetworkClient LocalClient { get; private set; }
-        public Dictionary<ulong, NetworkClient> ConnectedClients { get; } = new Dictionary<ulong, NetworkClient>();
+        public Dictionary<ulong, NetworkClient> ConnectedClients => IsServer ? clients : throw new InvalidOperationException("ConnectedClients should only be accessed on server.");
         public event Action OnServerStarted;
         public event Action OnClientStarted;
         public event Action<NetworkManager, ConnectionEventData> OnConnectionEvent;
+        readonly Dictionary<ulong, NetworkClient> clients = new Dictionary<ulong, NetworkClient>();
         bool server, client;
         float startedAt = -1;
 
@@ -45,6 +46,7 @@ namespace Unity.Netcode
             server = asServer;
             client = asClient;
             startedAt = Time.time;
+            SceneManager = new NetworkSceneManager();
             return true;
         }
 
@@ -99,8 +101,8 @@ namespace Unity.Netcode
 
         NetworkClient Connect()
         {
-            var c = new NetworkClient { ClientId = (ulong)ConnectedClients.Count };
-            ConnectedClients[c.ClientId] = c;
+            var c = new NetworkClient { ClientId = (ulong)clients.Count };
+            clients[c.ClientId] = c;
             c.PlayerObject = Instantiate(NetworkConfig.PlayerPrefab).GetComponent<NetworkObject>();
             c.PlayerObject.SpawnWithOwnership(c.ClientId);
             return c;
@@ -111,12 +113,13 @@ namespace Unity.Netcode
 
         public void Shutdown(bool discardMessageQueue = false)
         {
-            foreach (var c in ConnectedClients.Values)
+            foreach (var c in clients.Values)
             {
                 Destroy(c.PlayerObject.gameObject);
             }
-            ConnectedClients.Clear();
+            clients.Clear();
             LocalClient = null;
+            SceneManager = null;
             IsServer = IsClient = IsListening = false;
             startedAt = -1;
         }

@@ -60,5 +60,9 @@ namespace Unity.Netcode
         public virtual void OnNetworkSpawn()
         {
         }
+
+        public virtual void OnDestroy()
+        {
+        }
     }
 }

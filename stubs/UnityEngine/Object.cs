@@ -111,7 +111,11 @@ namespace UnityEngine
         {
             Engine.destroyQueue.Add(obj);
         }
+
+        public static T[] FindObjectsByType<T>(FindObjectsSortMode sortMode) where T : Object => Engine.All<T>().ToArray();
     }
+
+    public enum FindObjectsSortMode { None }
 
     public class GameObject : Object
     {
