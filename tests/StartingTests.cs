@@ -38,8 +38,8 @@ public class StartingTests : GameTest
         Assert.False(Network.IsConnectedClient);
         Assert.Empty(Engine.All<Player>());
         Assert.DoesNotContain("gui Start", Output);
-        // The client reads no server-only list: its player update runs through.
-        Assert.Contains("PlayerManager: Updating active players. player-count: 0", Output);
+        // The client reads no server-only list: its player update, once started, runs through.
+        Assert.Contains("PlayerManager::OnClientStarted\nPlayerManager: Updating active players. player-count: 0", Output);
     }
 
     [Fact]
