@@ -92,11 +92,11 @@ public class Enemy : NetworkBehaviour
     void HandleEnemyAnimation()
     {
         // This is squared speed, so the 0.3 threshold is about 0.55 units per second.
-        float speed = agent.velocity.sqrMagnitude;
+        float sqrSpeed = agent.velocity.sqrMagnitude;
 
         // The wobble starts only when no sequence is alive. Each cycle is 4 x 0.4s = 1.6s and
         // loops forever.
-        if (!enemyAnimation.isAlive && animationRoot != null && speed >= 0.3f)
+        if (!enemyAnimation.isAlive && animationRoot != null && sqrSpeed >= 0.3f)
         {
             enemyAnimation.Stop();
             enemyAnimation = Sequence.Create(cycles: -1, cycleMode: CycleMode.Restart, sequenceEase: Ease.Linear, useUnscaledTime: false)
@@ -106,7 +106,7 @@ public class Enemy : NetworkBehaviour
                 .Chain(Tween.LocalRotation(animationRoot, Quaternion.Euler(0, 0, 0), 0.4f, Ease.Linear));
             enemyAnimationReset = false;
         }
-        else if(speed < 0.3f && enemyAnimation.isAlive && !enemyAnimationReset)
+        else if(sqrSpeed < 0.3f && enemyAnimation.isAlive && !enemyAnimationReset)
         {
             enemyAnimation.Stop();
             enemyAnimation = Sequence.Create(Tween.LocalRotation(animationRoot, Quaternion.Euler(0, 0, 0), 0.4f, Ease.Linear));

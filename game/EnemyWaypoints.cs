@@ -54,8 +54,8 @@ public class EnemyWaypoints : MonoBehaviour
         for (int i = 0; i < tries; i++)
         {
             var p = GetRandomWaypoint();
-            var tooCloseToCurPos = Vector3.Distance(pos, p) > maxDist;
-            if (!tooCloseToCurPos)
+            var tooFarFromCurPos = Vector3.Distance(pos, p) > maxDist;
+            if (!tooFarFromCurPos)
             {
                 return p;
             }

@@ -67,8 +67,8 @@ public class ItemCarryController : NetworkBehaviour
             }
 
             var percent = camx / 90;
-            var hd =  percent * HoldOffset;
-            CarryingItem.Move(Hand.position + Vector3.up * hd, Camera.main.transform.rotation);
+            var heightOffset = percent * HoldOffset;
+            CarryingItem.Move(Hand.position + Vector3.up * heightOffset, Camera.main.transform.rotation);
         }
     }
 

@@ -54,8 +54,8 @@ public class PlayerManager : NetworkBehaviour
 
 	void UpdatePlayers()
 	{
-		var persistence = NetworkManager.Singleton.LocalClient;
-		if (persistence != null && persistence.PlayerObject != null)
+		var localClient = NetworkManager.Singleton.LocalClient;
+		if (localClient != null && localClient.PlayerObject != null)
 		{
 			Self = NetworkManager.Singleton.LocalClient.PlayerObject.gameObject.GetComponent<Player>();
 		}
