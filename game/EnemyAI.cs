@@ -27,9 +27,7 @@ public class EnemyAI : NetworkBehaviour
 
         // Difficulty indexes every per-level table as Difficulty - 1, so values outside 1..4 are
         // logged here but still throw IndexOutOfRange later.
-        int diff = Difficulty;
-
-        if (diff is < 1 or > 4)
+        if (Difficulty is < 1 or > 4)
         {
             Debug.LogError("Difficulty is out of range: " + Difficulty);
         }
@@ -133,7 +131,7 @@ public class EnemyAI : NetworkBehaviour
     /// </summary>
     public (Player Player, float Distance) GetClosestPlayer()
     {
-        float dist = System.Single.MaxValue;
+        float dist = float.MaxValue;
         Player closestPlayer = players.FirstOrDefault();
 
         foreach (var p in players)
@@ -399,7 +397,7 @@ public class EnemyAI : NetworkBehaviour
 
             float chargeDuration = chargeDurations[sm.ai.Difficulty - 1];
             
-            SimpleTimer chargeTimeout = new SimpleTimer(UnityEngine.Random.Range(chargeDuration - 1, chargeDuration + 1));
+            SimpleTimer chargeTimeout = new SimpleTimer(Random.Range(chargeDuration - 1, chargeDuration + 1));
 
             return () =>
             {
@@ -428,7 +426,7 @@ public class EnemyAI : NetworkBehaviour
         {
             Vector3 fleePos = ai.Waypoints.GetRandomWaypointFarAway(sm.ai.transform.position, 50);
             sm.ai.enemy.MoveToRpc(fleePos);
-            float fleeDuration = UnityEngine.Random.Range(20f, 40f);
+            float fleeDuration = Random.Range(20f, 40f);
             return () =>
             {
                 fleeDuration = Mathf.Max(0, fleeDuration - Time.deltaTime);

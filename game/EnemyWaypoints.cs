@@ -20,8 +20,7 @@ public class EnemyWaypoints : MonoBehaviour
     {
         // Throws if there are no children, since the list is then empty.
         var index = Random.Range(0, Waypoints.Count);
-        var pos = Waypoints[index].position;
-        return pos;
+        return Waypoints[index].position;
     }
 
     /// <summary>

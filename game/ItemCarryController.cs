@@ -49,7 +49,6 @@ public class ItemCarryController : NetworkBehaviour
         {
             // Move item up while player is looking down, e.g. while CarryingItem is in the player's hand,
             // we don't want them to move the wallet out of their hand when they look down :shrug:
-            var netobj = CarryingItem.GetComponent<NetworkObject>();
             // Euler x is 0 to 90 when looking down and 270 to 360 when looking up. Looking down
             // becomes negative, so the item is raised: x=45 gives -0.5 × HoldOffset.
             var camEuler = Camera.main.transform.rotation.eulerAngles;

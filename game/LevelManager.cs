@@ -161,7 +161,7 @@ public class LevelManager : NetworkBehaviour
     {
         foreach (NetworkObjectReference nRef in trackedSpawnedItems)
         {
-            GameObject item = (GameObject)nRef;
+            GameObject item = nRef;
 
             if (item != null)
             {

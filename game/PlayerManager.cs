@@ -57,7 +57,7 @@ public class PlayerManager : NetworkBehaviour
 		var localClient = NetworkManager.Singleton.LocalClient;
 		if (localClient != null && localClient.PlayerObject != null)
 		{
-			Self = NetworkManager.Singleton.LocalClient.PlayerObject.gameObject.GetComponent<Player>();
+			Self = localClient.PlayerObject.gameObject.GetComponent<Player>();
 		}
 
 		players.Clear();
