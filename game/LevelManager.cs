@@ -212,7 +212,7 @@ public class LevelManager : NetworkBehaviour
 
     public Transform GetCurrentEnemyOrNull()
     {
-        int index = CurrentLevel.Value - 1; // Your Enemies list is 0-indexed!
+        int index = CurrentLevel.Value - 1; // Enemies list is 0-indexed
 
         if (index < 0 || index >= Enemies.Count)
         {

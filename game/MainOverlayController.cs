@@ -86,7 +86,7 @@ public class MainOverlayController : MonoBehaviour
         if (Input.GetKey(KeyCode.H))
         {
             pizza.visible = true;
-            helpVisibleLeft = 10f;
+            helpVisibleLeft = Player.HelpActiveSeconds;
         }
 
         UpdateHelpRotation();
